@@ -1,0 +1,53 @@
+// Starts the app in the plug-in host stand-in as the start does, and reaches the page's own state.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Hosting;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DragDropDemo.Tests
+{
+    sealed class Harness
+    {
+        public readonly PluginHost Host;
+        public readonly MainPage Page;
+
+        public Harness(string language = "en-US", string camera = null)
+        {
+            Host = new PluginHost { BrowserLanguage = language, CameraPicture = camera };
+            Host.Start(() => new App());
+            Page = (MainPage)Host.Application.RootVisual;
+        }
+
+        /// <summary>A test begins behind the licence check: it lets itself in on the page, as nothing else may.</summary>
+        public Harness Licensed()
+        {
+            Set(Page, "_bIsUse", true);
+            return this;
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        public static void Set(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+
+        public T Window<T>() where T : class
+        {
+            return Host.OpenWindows.OfType<T>().SingleOrDefault();
+        }
+
+        /// <summary>No error reached the unhandled-error report.</summary>
+        public void NoErrors()
+        {
+            Assert.DoesNotContain(Host.Output, l => l.StartsWith("Eval: throw", StringComparison.Ordinal));
+        }
+    }
+}
