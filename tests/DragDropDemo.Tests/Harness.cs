@@ -1,9 +1,11 @@
 // Starts the app in the plug-in host stand-in as the start does, and reaches the page's own state.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Hosting;
+using SkiaSharp;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,6 +44,21 @@ namespace DragDropDemo.Tests
         public T Window<T>() where T : class
         {
             return Host.OpenWindows.OfType<T>().SingleOrDefault();
+        }
+
+        /// <summary>A picture file of one colour, as a user would drop or open it.</summary>
+        public static string Picture(int width, int height, SKColor color, string extension = ".png")
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ddd-" + Guid.NewGuid().ToString("N") + extension);
+            using (SKBitmap bitmap = new SKBitmap(width, height))
+            {
+                bitmap.Erase(color);
+                using (FileStream file = File.Create(path))
+                {
+                    bitmap.Encode(file, extension == ".jpg" ? SKEncodedImageFormat.Jpeg : SKEncodedImageFormat.Png, 100);
+                }
+            }
+            return path;
         }
 
         /// <summary>No error reached the unhandled-error report.</summary>
