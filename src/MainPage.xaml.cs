@@ -258,6 +258,25 @@ namespace DragDropDemo
                 CreatePhoto(FileFullPath);                
             }
 
+            //Thumbnail.txt 读完后逐个下载背景条缩略图，全部下载后显示前五个
+            if (_bIsDownloadText && !_bIsDownloadThumbnailFormWeb && !_bIsUseThumbnail)
+            {
+                if (_iDownloadIndex < LoadThumbnailFormWebList.Count)
+                {
+                    _bIsDownloadThumbnailFormWeb = true;
+                    DownloadThumbnail(_iDownloadIndex++);
+                }
+                else
+                {
+                    Thumbnail1.Source = LoadThumbnailBitmapImageFormWebList[0].bitmapimage;
+                    Thumbnail2.Source = LoadThumbnailBitmapImageFormWebList[1].bitmapimage;
+                    Thumbnail3.Source = LoadThumbnailBitmapImageFormWebList[2].bitmapimage;
+                    Thumbnail4.Source = LoadThumbnailBitmapImageFormWebList[3].bitmapimage;
+                    Thumbnail5.Source = LoadThumbnailBitmapImageFormWebList[4].bitmapimage;
+                    _bIsUseThumbnail = true;
+                }
+            }
+
             //自动下载模式的话
             if (LoadThumbnailFormWebList2.Count >= 4 && _bIsDownloadListThumbnail && _iCurPageImageCount != 0)
             {

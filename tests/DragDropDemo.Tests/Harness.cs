@@ -1,10 +1,14 @@
 // Starts the app in the plug-in host stand-in as the start does, and reaches the page's own state.
 using System;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Hosting;
+using GalleryStandIn;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Hosting;
 using SkiaSharp;
 using Xunit;
 
@@ -17,8 +21,24 @@ namespace DragDropDemo.Tests
         public readonly PluginHost Host;
         public readonly MainPage Page;
 
+        /// <summary>The web sites' stand-in, one for the run, in a gallery folder of its own; the app reaches it as its proxy.</summary>
+        public static readonly string Galleries = Path.Combine(Path.GetTempPath(), "ddd-galleries-" + Guid.NewGuid().ToString("N"));
+        static readonly Lazy<WebApplication> Server = new Lazy<WebApplication>(() =>
+        {
+            WebApplication server = GalleryServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--Galleries", Galleries });
+            server.Start();
+            Environment.SetEnvironmentVariable("http_proxy", server.Urls.First());
+            return server;
+        });
+
         public Harness(string language = "en-US", string camera = null)
         {
+            Server.Value.ToString();
+            using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (store.FileExists("Data.txt")) store.DeleteFile("Data.txt");
+            }
+            GalleryServer.Requests.Clear();
             Host = new PluginHost { BrowserLanguage = language, CameraPicture = camera };
             Host.Start(() => new App());
             Page = (MainPage)Host.Application.RootVisual;

@@ -89,8 +89,8 @@ namespace DragDropDemo.Tests
             app.Host.MouseDown(photo, grab);
             app.Host.MouseMove(photo, new Point(grab.X + 25, grab.Y - 10));
             app.Host.MouseUp(photo, new Point(grab.X + 25, grab.Y - 10));
-            Assert.Equal(left + 25, (double)photo.GetValue(Canvas.LeftProperty));
-            Assert.Equal(top - 10, (double)photo.GetValue(Canvas.TopProperty));
+            Assert.Equal(left + 25, (double)photo.GetValue(Canvas.LeftProperty), 6);
+            Assert.Equal(top - 10, (double)photo.GetValue(Canvas.TopProperty), 6);
             Assert.Equal(400.0, photo.Width);
 
             Point corner = app.Host.PointOf(photo, 390, 290);

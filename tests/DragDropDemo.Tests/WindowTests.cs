@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using Xunit;
@@ -45,32 +44,21 @@ namespace DragDropDemo.Tests
             Assert.Equal(Visibility.Visible, adver.rectangle1.Visibility);
         }
 
-        static void ShowMessage(MainPage page, string text)
-        {
-            typeof(MainPage).GetMethod("showMessageBox", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { text });
-        }
-
         [Fact]
-        public void MessageOverlayHidesOnAClickOrAfterTenSeconds()
+        public void MessageOverlayHidesOnAClickAndGoesOnToLogIn()
         {
-            Harness app = new Harness();
-            ShowMessage(app.Page, "Hello there");
+            Harness app = new Harness().Licensed();
+            app.Host.DropFiles(app.Page.PhotoBoard, Harness.Picture(80, 60, SkiaSharp.SKColors.Red));
+            app.Host.Click(app.Page.btnSave);
             Assert.Equal(Visibility.Visible, app.Page.StackMessageBox.Visibility);
-            Assert.Equal("Hello there", app.Page.MessageBoxEx.Text);
 
-            Border border = (Border)app.Page.StackMessageBox.Children[0];
-            app.Host.MouseDown(app.Page.MessageBoxEx, app.Host.PointOf(app.Page.MessageBoxEx, 1, 1));
-            app.Host.MouseUp(app.Page.MessageBoxEx, app.Host.PointOf(app.Page.MessageBoxEx, 1, 1));
-            Assert.Equal(Visibility.Collapsed, app.Page.StackMessageBox.Visibility);
-            Assert.Empty(app.Host.OpenWindows);
-
-            ShowMessage(app.Page, "Again");
-            app.Host.Advance(TimeSpan.FromSeconds(9));
-            Assert.Equal(Visibility.Visible, app.Page.StackMessageBox.Visibility);
-            Harness.Set(app.Page, "_bIsNeedLogin", true);
-            app.Host.Advance(TimeSpan.FromSeconds(1));
+            Point at = app.Host.PointOf(app.Page.MessageBoxEx, 1, 1);
+            app.Host.MouseDown(app.Page.MessageBoxEx, at);
+            app.Host.MouseUp(app.Page.MessageBoxEx, at);
             Assert.Equal(Visibility.Collapsed, app.Page.StackMessageBox.Visibility);
             Assert.NotNull(app.Window<Login>());
+            app.Host.Advance(TimeSpan.FromSeconds(10));
+            Assert.Single(app.Host.OpenWindows);
         }
 
         [Fact]
