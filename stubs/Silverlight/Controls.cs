@@ -144,10 +144,20 @@ namespace System.Windows.Controls
 
         protected override Size MeasureOverride(Size available)
         {
+            return Measure(Children, available, Orientation);
+        }
+
+        protected override void ArrangeOverride(Size size)
+        {
+            Arrange(Children, size, Orientation);
+        }
+
+        internal static Size Measure(IEnumerable<UIElement> children, Size available, Orientation orientation)
+        {
             double w = 0, h = 0;
-            foreach (UIElement child in Children)
+            foreach (UIElement child in children)
             {
-                if (Orientation == Orientation.Vertical)
+                if (orientation == Orientation.Vertical)
                 {
                     child.Measure(new Size(available.Width, double.PositiveInfinity));
                     w = Math.Max(w, child.DesiredSize.Width);
@@ -163,12 +173,12 @@ namespace System.Windows.Controls
             return new Size(w, h);
         }
 
-        protected override void ArrangeOverride(Size size)
+        internal static void Arrange(IEnumerable<UIElement> children, Size size, Orientation orientation)
         {
             double at = 0;
-            foreach (UIElement child in Children)
+            foreach (UIElement child in children)
             {
-                if (Orientation == Orientation.Vertical)
+                if (orientation == Orientation.Vertical)
                 {
                     child.Arrange(new Rect(0, at, size.Width, child.DesiredSize.Height));
                     at += child.DesiredSize.Height;
@@ -210,8 +220,6 @@ namespace System.Windows.Controls
     {
         UIElement _child;
         public Brush Background { get; set; }
-        public Brush BorderBrush { get; set; }
-        public Thickness BorderThickness { get; set; }
         public Thickness Padding { get; set; }
         public CornerRadius CornerRadius { get; set; }
         public UIElement Child { get { return _child; } set { if (_child != null) Orphan(_child); _child = value; Adopt(value); } }
@@ -219,8 +227,7 @@ namespace System.Windows.Controls
 
         protected override Size MeasureOverride(Size available)
         {
-            double dx = Padding.Left + Padding.Right + BorderThickness.Left + BorderThickness.Right;
-            double dy = Padding.Top + Padding.Bottom + BorderThickness.Top + BorderThickness.Bottom;
+            double dx = Padding.Left + Padding.Right, dy = Padding.Top + Padding.Bottom;
             if (_child == null)
             {
                 return new Size(dx, dy);
@@ -231,9 +238,8 @@ namespace System.Windows.Controls
 
         protected override void ArrangeOverride(Size size)
         {
-            double left = Padding.Left + BorderThickness.Left, top = Padding.Top + BorderThickness.Top;
-            _child?.Arrange(new Rect(left, top, Math.Max(0, size.Width - left - Padding.Right - BorderThickness.Right),
-                                     Math.Max(0, size.Height - top - Padding.Bottom - BorderThickness.Bottom)));
+            _child?.Arrange(new Rect(Padding.Left, Padding.Top, Math.Max(0, size.Width - Padding.Left - Padding.Right),
+                                     Math.Max(0, size.Height - Padding.Top - Padding.Bottom)));
         }
     }
 
@@ -241,9 +247,7 @@ namespace System.Windows.Controls
     {
         public Brush Background { get; set; }
         public Brush Foreground { get; set; }
-        public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
-        public Thickness Padding { get; set; }
         public double FontSize { get; set; } = 11;
         public FontFamily FontFamily { get; set; }
         public bool IsEnabled { get; set; } = true;
@@ -377,24 +381,12 @@ namespace System.Windows.Controls
     {
         protected override Size MeasureOverride(Size available)
         {
-            double w = 0, h = 0;
-            foreach (UIElement child in VisualChildren)
-            {
-                child.Measure(new Size(available.Width, double.PositiveInfinity));
-                w = Math.Max(w, child.DesiredSize.Width);
-                h += child.DesiredSize.Height;
-            }
-            return new Size(w, h);
+            return StackPanel.Measure(VisualChildren, available, Orientation.Vertical);
         }
 
         protected override void ArrangeOverride(Size size)
         {
-            double y = 0;
-            foreach (UIElement child in VisualChildren)
-            {
-                child.Arrange(new Rect(0, y, size.Width, child.DesiredSize.Height));
-                y += child.DesiredSize.Height;
-            }
+            StackPanel.Arrange(VisualChildren, size, Orientation.Vertical);
         }
     }
 
@@ -417,7 +409,6 @@ namespace System.Windows.Controls
     public class ScrollViewer : ContentControl
     {
         public ScrollBarVisibility VerticalScrollBarVisibility { get; set; }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
 
         protected override Size MeasureOverride(Size available)
         {
@@ -438,11 +429,7 @@ namespace System.Windows.Controls
     }
 
     /// <summary>HTML content is not shown by the stand-in.</summary>
-    public class WebBrowser : FrameworkElement
-    {
-        public Uri Source { get; set; }
-        public void Navigate(Uri uri) { Source = uri; }
-    }
+    public class WebBrowser : FrameworkElement { }
 
     public class Image : FrameworkElement
     {
@@ -512,7 +499,6 @@ namespace System.Windows.Controls
     public sealed class OpenFileDialog
     {
         public string Filter { get; set; }
-        public bool Multiselect { get; set; }
         public FileInfo File { get; private set; }
 
         public bool? ShowDialog()

@@ -76,10 +76,7 @@ namespace System.Windows
     public static class FontStyles { public static FontStyle Italic { get { return new FontStyle { Italic = true }; } } }
 
     /// <summary>Out-of-browser window settings; nothing reads them in the browser.</summary>
-    public class WindowSettings
-    {
-        public string Title { get; set; }
-    }
+    public class WindowSettings { }
 
     public class RoutedEventArgs : EventArgs
     {
@@ -107,10 +104,7 @@ namespace System.Windows
 
     public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
 
-    public class ExceptionRoutedEventArgs : RoutedEventArgs
-    {
-        public Exception ErrorException { get; internal set; }
-    }
+    public class ExceptionRoutedEventArgs : RoutedEventArgs { }
 
     public struct DependencyPropertyChangedEventArgs
     {
@@ -309,7 +303,6 @@ namespace System.Windows
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
         public string Name { get; set; }
         public Cursor Cursor { get; set; }
-        public object Tag { get; set; }
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
         public double ActualWidth { get; private set; }
         public double ActualHeight { get; private set; }
@@ -443,7 +436,6 @@ namespace System.Windows.Input
 
     public static class Cursors
     {
-        public static Cursor Arrow { get; } = new Cursor("Arrow");
         public static Cursor Hand { get; } = new Cursor("Hand");
         public static Cursor SizeNWSE { get; } = new Cursor("SizeNWSE");
         public static Cursor SizeNESW { get; } = new Cursor("SizeNESW");
@@ -485,9 +477,8 @@ namespace System.Windows.Resources
 {
     public class StreamResourceInfo
     {
-        public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; ContentType = contentType; }
+        public StreamResourceInfo(Stream stream, string contentType) { Stream = stream; }
         public Stream Stream { get; }
-        public string ContentType { get; }
     }
 }
 

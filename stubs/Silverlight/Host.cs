@@ -77,7 +77,6 @@ namespace System.Windows.Threading
     {
         readonly PluginHost _host;
         internal Dispatcher(PluginHost host) { _host = host; }
-        public bool CheckAccess() { return Thread.CurrentThread == _host.UiThread; }
         public void BeginInvoke(Action a) { _host.Post(a); }
     }
 
@@ -131,7 +130,6 @@ namespace System.IO.IsolatedStorage
     public sealed class IsolatedStorageSettings : Dictionary<string, object>
     {
         public static IsolatedStorageSettings ApplicationSettings { get; } = new IsolatedStorageSettings();
-        public void Save() { }
     }
 }
 
@@ -155,7 +153,6 @@ namespace System.Windows.Hosting
         public PluginHost()
         {
             Current = this;
-            UiThread = Thread.CurrentThread;
             Dispatcher = new Dispatcher(this);
             CompositionTarget.Reset();
         }
@@ -173,9 +170,7 @@ namespace System.Windows.Hosting
         public Application Application { get; private set; }
         public TimeSpan Clock { get; private set; }
         public IReadOnlyList<ChildWindow> OpenWindows { get { return Windows; } }
-        public UIElement FocusedElement { get { return _focused; } }
 
-        internal Thread UiThread;
         internal Dispatcher Dispatcher;
         internal List<ChildWindow> Windows = new List<ChildWindow>();
         internal List<DispatcherTimer> Timers = new List<DispatcherTimer>();

@@ -29,14 +29,10 @@ namespace System.Windows.Media
 
     public enum Stretch { None, Fill, Uniform, UniformToFill }
 
-    public abstract class Brush : DependencyObject
-    {
-        public double Opacity { get; set; } = 1;
-    }
+    public abstract class Brush : DependencyObject { }
 
     public sealed class SolidColorBrush : Brush
     {
-        public SolidColorBrush() { }
         public SolidColorBrush(Color color) { Color = color; }
         public Color Color { get; set; }
     }
@@ -112,7 +108,6 @@ namespace System.Windows.Media
     public sealed class VideoCaptureDevice
     {
         internal string PicturePath;
-        public string FriendlyName { get { return "Camera stand-in"; } }
     }
 
     public sealed class CaptureSource : DependencyObject

@@ -39,14 +39,7 @@ namespace System.Net
     public class DownloadProgressChangedEventArgs : ProgressChangedEventArgs
     {
         internal DownloadProgressChangedEventArgs(long received, long total)
-            : base(total > 0 ? (int)(received * 100 / total) : 0, null)
-        {
-            BytesReceived = received;
-            TotalBytesToReceive = total;
-        }
-
-        public long BytesReceived { get; }
-        public long TotalBytesToReceive { get; }
+            : base(total > 0 ? (int)(received * 100 / total) : 0, null) { }
     }
 
     public class WebClient

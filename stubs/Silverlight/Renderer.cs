@@ -88,7 +88,7 @@ namespace System.Windows.Hosting
             if (solid != null)
             {
                 Color c = solid.Color;
-                using (SKPaint paint = new SKPaint { Color = new SKColor(c.R, c.G, c.B, (byte)(c.A * brush.Opacity)), IsAntialias = ellipse })
+                using (SKPaint paint = new SKPaint { Color = new SKColor(c.R, c.G, c.B, c.A), IsAntialias = ellipse })
                 {
                     if (ellipse) canvas.DrawOval(bounds, paint);
                     else canvas.DrawRect(bounds, paint);

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Threading;
 using System.Windows;
+using GalleryStandIn;
 using Xunit;
 
 namespace DragDropDemo.Tests

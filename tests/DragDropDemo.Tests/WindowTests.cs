@@ -71,5 +71,28 @@ namespace DragDropDemo.Tests
             app.Host.Click(app.Page.btnColor);
             Assert.NotNull(app.Window<ColorsDialog>());
         }
+
+        [Fact]
+        public void SaveOptionsKeepTheAspectRatioAndClampTheSize()
+        {
+            Harness app = new Harness();
+            FunctionSetWindow options = new FunctionSetWindow(1.6);
+            options.Show();
+            app.Host.Click(options.checkBox1);
+            app.Host.Click(options.checkBox3);
+            Assert.Equal(new[] { 640, 400 }, new[] { options.iWidth, options.iHeight });
+            Assert.Equal("400", options.textBox3.Text);
+
+            app.Host.Focus(options.textBox2);
+            options.textBox2.Text = "1000";
+            Assert.Equal(new[] { 1000, 625 }, new[] { options.iWidth, options.iHeight });
+            app.Host.Focus(options.textBox3);
+            options.textBox3.Text = "x";
+            Assert.Equal(new[] { 768, 480 }, new[] { options.iWidth, options.iHeight });
+            options.textBox3.Text = "2000";
+            app.Host.Click(options.OKButton);
+            Assert.Equal(new[] { 2592, 1944 }, new[] { options.iWidth, options.iHeight });
+            Assert.True(options.DialogResult);
+        }
     }
 }
