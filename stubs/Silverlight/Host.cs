@@ -389,11 +389,12 @@ namespace System.Windows.Hosting
             return new Point(origin.X + x, origin.Y + y);
         }
 
+        /// <summary>Pressing a button focuses it, as Silverlight does, then it clicks.</summary>
         public void Click(ButtonBase button)
         {
             if (button.IsEnabled)
             {
-                Deliver(button.PerformClick);
+                Deliver(() => { SetFocus(button); button.PerformClick(); });
             }
         }
 

@@ -79,13 +79,16 @@ namespace DragDropDemo.Tests
             FunctionSetWindow options = new FunctionSetWindow(1.6);
             options.Show();
             app.Host.Click(options.checkBox1);
+            app.Host.Focus(options.textBox2);
+            options.textBox2.Text = "500";
             app.Host.Click(options.checkBox3);
-            Assert.Equal(new[] { 640, 400 }, new[] { options.iWidth, options.iHeight });
-            Assert.Equal("400", options.textBox3.Text);
+            Assert.Equal(new[] { 500, 312 }, new[] { options.iWidth, options.iHeight });
+            Assert.Equal("312", options.textBox3.Text);
 
             app.Host.Focus(options.textBox2);
-            options.textBox2.Text = "1000";
-            Assert.Equal(new[] { 1000, 625 }, new[] { options.iWidth, options.iHeight });
+            options.textBox2.Text = "600";
+            Assert.Equal(new[] { 600, 375 }, new[] { options.iWidth, options.iHeight });
+            Assert.Equal("375", options.textBox3.Text);
             app.Host.Focus(options.textBox3);
             options.textBox3.Text = "x";
             Assert.Equal(new[] { 768, 480 }, new[] { options.iWidth, options.iHeight });
