@@ -204,11 +204,12 @@ namespace System.Windows.Media.Imaging
             Array.Copy(source.pixels, pixels, pixels.Length);
         }
 
-        public WriteableBitmap(UIElement element, Transform transform)
-            : this((int)Math.Round(Size(element).Width), (int)Math.Round(Size(element).Height))
+        public WriteableBitmap(UIElement element, Transform transform) : this(Size(element))
         {
             Render(element, transform);
         }
+
+        WriteableBitmap(Size size) : this((int)Math.Round(size.Width), (int)Math.Round(size.Height)) { }
 
         static Size Size(UIElement element)
         {

@@ -69,20 +69,14 @@ namespace System.Windows.Hosting
 
         void Fill(object obj, XElement element)
         {
-            string key = null;
             foreach (XAttribute attribute in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
             {
                 string name = attribute.Name.LocalName;
-                if (attribute.Name.NamespaceName == XamlNamespace)
-                {
-                    if (name == "Name") Register(obj, attribute.Value);
-                    else if (name == "Key") key = attribute.Value;
-                }
-                else if (name == "Name")
+                if (name == "Name")
                 {
                     Register(obj, attribute.Value);
                 }
-                else
+                else if (attribute.Name.NamespaceName != XamlNamespace)
                 {
                     SetMember(obj, name, attribute.Value);
                 }
