@@ -37,16 +37,24 @@ namespace DragDropDemo
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
         {
-            // Each side is clamped on its own, so a locked ratio can be lost: width 3000 at 1.618
-            // gives height 1854, and only the width drops to 2592.
+            // With Keep Aspect Ratio on, a clamped side takes the other along: width 3000 at 1.618
+            // drops to 2592 with height 1601.
             if (iWidth > 2592)
             {
                 iWidth = 2592;
+                if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
+                {
+                    iHeight = (int)(iWidth / _iAspectRatio);
+                }
             }
 
             if (iHeight > 1944)
             {
                 iHeight = 1944;
+                if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
+                {
+                    iWidth = (int)(iHeight * _iAspectRatio);
+                }
             }
             this.DialogResult = true;
         }

@@ -77,7 +77,12 @@ namespace DragDropDemo
                 Camera = new CaptureSource();
             }
             
-            // With no camera attached, the list is empty and indexing it throws.
+            // With no camera attached, the list is empty: the dialog closes with no snapshot.
+            if (VideoDeviceNameList.Count == 0)
+            {
+                this.DialogResult = false;
+                return;
+            }
             Camera.VideoCaptureDevice = VideoDeviceNameList[VideoDeviceCapIndex];
 
             if (videobrush == null)

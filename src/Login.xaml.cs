@@ -33,23 +33,23 @@ namespace DragDropDemo
             string un = strUserName;
 
             string pwd = strUserPassword;
-            string code = string.Format("?username={0}&password={1}", Uri.EscapeDataString(un), Uri.EscapeDataString(pwd));
-            string strUrl1 = "http://www.galleries.example/social-galleries/index.php/login2/" + code;
-            // Create the request and get the response asynchronously
+            string code = string.Format("username={0}&password={1}", Uri.EscapeDataString(un), Uri.EscapeDataString(pwd));
+            string strUrl1 = "http://www.galleries.example/social-galleries/index.php/login2/";
+            // Create the request and get the response asynchronously; the credentials go in the body, not the URL
             WebClient webClient = new WebClient();
+            webClient.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
 
-            webClient.OpenReadCompleted +=
-                                new OpenReadCompletedEventHandler(webClient_OpenReadCompleted);
+            webClient.UploadStringCompleted +=
+                                new UploadStringCompletedEventHandler(webClient_UploadStringCompleted);
 
-            webClient.OpenReadAsync(new Uri(strUrl1, UriKind.Absolute));
+            webClient.UploadStringAsync(new Uri(strUrl1, UriKind.Absolute), "POST", code);
         }
-        void webClient_OpenReadCompleted(object sender,
-                                 OpenReadCompletedEventArgs e)
+        void webClient_UploadStringCompleted(object sender,
+                                 UploadStringCompletedEventArgs e)
         {
             if (e.Error == null)
             {
-                StreamReader sr = new StreamReader(e.Result);
-                string strStatus = sr.ReadToEnd();
+                string strStatus = e.Result;
 
                 if (strStatus == "success")
                 {
@@ -93,6 +93,10 @@ namespace DragDropDemo
                     MessageBoxChange(this, e2);
                     DialogResult = false;
                 }
+            }
+            else
+            {
+                MessageBox.Show(e.Error.Message);
             }
         }
 

@@ -714,18 +714,18 @@ namespace DragDropDemo
         {
             string strUser = Uri.EscapeDataString(strUserName ?? "");
             string strPwd = Uri.EscapeDataString(strUserPassword ?? "");
-            string strdata = string.Format("?username={0}&password={1}", strUser, strPwd);
-            string weburl = "http://www.collage-host.example/social-galleries/index.php/login2/" + strdata;            
+            string strdata = string.Format("username={0}&password={1}", strUser, strPwd);
+            string weburl = "http://www.collage-host.example/social-galleries/index.php/login2/";            
             WebClient webClient = new WebClient();
-            webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(webClient_OpenReadCompleted2);
-            webClient.OpenReadAsync(new Uri(weburl, UriKind.Absolute));
+            webClient.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+            webClient.UploadStringCompleted += new UploadStringCompletedEventHandler(webClient_UploadStringCompleted2);
+            webClient.UploadStringAsync(new Uri(weburl, UriKind.Absolute), "POST", strdata);
         }
-        void webClient_OpenReadCompleted2(object sender, OpenReadCompletedEventArgs e)
+        void webClient_UploadStringCompleted2(object sender, UploadStringCompletedEventArgs e)
         {
             if (e.Error == null)
             {
-                StreamReader reader = new StreamReader(e.Result);
-                string strText = reader.ReadToEnd();
+                string strText = e.Result;
                 if (strText == "success")
                 {
                     SaveSource();
@@ -743,6 +743,10 @@ namespace DragDropDemo
                         ShowLoginUI();
                     }                    
                 }
+            }
+            else
+            {
+                MessageBox.Show(e.Error.Message);
             }
         }
         void SaveSource()
@@ -915,6 +919,7 @@ namespace DragDropDemo
                 var stream = Open_Image_Dialog.File.OpenRead();
                 BitmapImage source = new BitmapImage();
                 source.SetSource(stream);
+                stream.Close();
                 image2.Visibility = System.Windows.Visibility.Visible;
                 if (comboBox1.SelectedIndex == 1)
                     image2.Stretch = Stretch.Fill;
@@ -2248,6 +2253,10 @@ namespace DragDropDemo
                 {
                     _iTotalPage = LoadThumbnailFormWebList2.Count / 10+1;
                 }
+                if (LoadThumbnailFormWebList2.Count < 10)
+                {
+                    _iCurPageImageCount = LoadThumbnailFormWebList2.Count;
+                }
                 _bIsDownloadListThumbnail = true;
             }
         }        
@@ -2680,6 +2689,7 @@ namespace DragDropDemo
                 {
                     PhotoBoard.Children.Remove(element);
                     element = null;
+                    _dCurImgCtrlWidth = 0;
                 }
             }
         }

@@ -79,7 +79,17 @@ namespace DragDropDemo
 
             // Set up the asynchronous request to the server
             WebClient c = new WebClient();
-            c.OpenWriteCompleted += (sender, e) => { PushData(data, e.Result); e.Result.Close(); data.Close(); };
+            c.OpenWriteCompleted += (sender, e) =>
+            {
+                if (e.Error != null)
+                {
+                    data.Close();
+                    _Progressbartimer.Stop();
+                    MessageBox.Show(e.Error.Message);
+                    return;
+                }
+                PushData(data, e.Result); e.Result.Close(); data.Close();
+            };
             c.WriteStreamClosed += new WriteStreamClosedEventHandler(c_WriteStreamClosed);
             c.OpenWriteAsync(builder.Uri);
             _Progressbartimer.Start();
@@ -87,6 +97,12 @@ namespace DragDropDemo
         void c_WriteStreamClosed(object sender, WriteStreamClosedEventArgs args)
         {
             (sender as WebClient).CancelAsync();
+            if (args.Error != null)
+            {
+                _Progressbartimer.Stop();
+                MessageBox.Show(args.Error.Message);
+                return;
+            }
             this.stackPanel1.Visibility = Visibility.Visible;
             this._ProBarCurValue = progressBar1.Maximum;
             this.progressBar1.Value = this._ProBarCurValue;

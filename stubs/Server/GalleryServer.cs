@@ -35,10 +35,11 @@ namespace GalleryStandIn
                 await next();
             });
             app.MapGet("/myoindex.php", () => "This copy is not registered.");
-            app.MapGet("/social-galleries/index.php/login2/", (HttpRequest request) =>
+            app.MapPost("/social-galleries/index.php/login2/", async (HttpRequest request) =>
             {
-                string password = settings["Users:" + request.Query["username"]];
-                return password != null && password == request.Query["password"] ? "success" : "failed";
+                IFormCollection form = await request.ReadFormAsync();
+                string password = settings["Users:" + form["username"]];
+                return password != null && password == form["password"] ? "success" : "failed";
             });
             app.MapPost("/social-galleries/index.php/uploader/{user}/", async (string user, HttpRequest request) =>
             {
@@ -59,7 +60,7 @@ namespace GalleryStandIn
             });
             app.MapGet("/testing/Thumbnail/Thumbnail.txt", () =>
                 "File Folder:" + settings["StripFolder"] + "\r\n" + string.Concat(names(settings["StripFolder"]).Select(n => "File Name:" + n + "\r\n")));
-            app.MapGet("/testing/Thumbnail/Page.txt", () => string.Concat(names("background").Select(n => n + "\r\n")));
+            app.MapGet("/testing/Thumbnail/Page.txt", () => string.Concat(names(settings["PageFolder"]).Select(n => n + "\r\n")));
             app.MapGet("/testing/{folder}/{name}", (string folder, string name) =>
             {
                 string path = Path.Combine(site, Path.GetFileName(folder), Path.GetFileName(name));

@@ -15,6 +15,7 @@ namespace System.Net
     public delegate void OpenWriteCompletedEventHandler(object sender, OpenWriteCompletedEventArgs e);
     public delegate void WriteStreamClosedEventHandler(object sender, WriteStreamClosedEventArgs e);
     public delegate void DownloadProgressChangedEventHandler(object sender, DownloadProgressChangedEventArgs e);
+    public delegate void UploadStringCompletedEventHandler(object sender, UploadStringCompletedEventArgs e);
 
     public class OpenReadCompletedEventArgs : AsyncCompletedEventArgs
     {
@@ -28,6 +29,13 @@ namespace System.Net
         readonly Stream _result;
         internal OpenWriteCompletedEventArgs(Stream result) : base(null, false, null) { _result = result; }
         public Stream Result { get { RaiseExceptionIfNecessary(); return _result; } }
+    }
+
+    public class UploadStringCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        readonly string _result;
+        internal UploadStringCompletedEventArgs(string result, Exception error, bool cancelled) : base(error, cancelled, null) { _result = result; }
+        public string Result { get { RaiseExceptionIfNecessary(); return _result; } }
     }
 
     public class WriteStreamClosedEventArgs : EventArgs
@@ -49,10 +57,12 @@ namespace System.Net
         PluginHost _host;
 
         public bool IsBusy { get; private set; }
+        public WebHeaderCollection Headers { get; set; } = new WebHeaderCollection();
         public event OpenReadCompletedEventHandler OpenReadCompleted;
         public event OpenWriteCompletedEventHandler OpenWriteCompleted;
         public event WriteStreamClosedEventHandler WriteStreamClosed;
         public event DownloadProgressChangedEventHandler DownloadProgressChanged;
+        public event UploadStringCompletedEventHandler UploadStringCompleted;
 
         static HttpClient Client()
         {
@@ -116,6 +126,35 @@ namespace System.Net
                 {
                     IsBusy = false;
                     OpenReadCompleted?.Invoke(this, new OpenReadCompletedEventArgs(error == null ? body : null, error, token.IsCancellationRequested));
+                });
+            });
+        }
+
+        /// <summary>Sends the string as the body of a request of that method, typed by Headers' Content-Type.</summary>
+        public void UploadStringAsync(Uri address, string method, string data)
+        {
+            CancellationToken token = Begin();
+            string type = Headers[HttpRequestHeader.ContentType] ?? "text/plain";
+            Task.Run(async () =>
+            {
+                string result = null;
+                Exception error = null;
+                try
+                {
+                    HttpRequestMessage request = new HttpRequestMessage(new HttpMethod(method), address) { Content = new StringContent(data, Text.Encoding.UTF8, type) };
+                    using (HttpResponseMessage response = await Client().SendAsync(request, token))
+                    {
+                        result = await response.EnsureSuccessStatusCode().Content.ReadAsStringAsync(token);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = Failure(ex, token);
+                }
+                _host.EndOperation(() =>
+                {
+                    IsBusy = false;
+                    UploadStringCompleted?.Invoke(this, new UploadStringCompletedEventArgs(result, error, token.IsCancellationRequested));
                 });
             });
         }

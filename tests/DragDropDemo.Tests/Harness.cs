@@ -3,6 +3,8 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Hosting;
@@ -64,6 +66,31 @@ namespace DragDropDemo.Tests
         public T Window<T>() where T : class
         {
             return Host.OpenWindows.OfType<T>().SingleOrDefault();
+        }
+
+        /// <summary>Runs what a user does while the app reaches the web through this proxy.</summary>
+        public static void Through(string proxy, Action action)
+        {
+            string before = Environment.GetEnvironmentVariable("http_proxy");
+            Environment.SetEnvironmentVariable("http_proxy", proxy);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("http_proxy", before);
+            }
+        }
+
+        /// <summary>Runs what a user does while the web sites cannot be reached: nothing listens at the proxy.</summary>
+        public static void Offline(Action action)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Through("http://127.0.0.1:" + port, action);
         }
 
         /// <summary>A picture file of one colour, as a user would drop or open it.</summary>

@@ -118,6 +118,8 @@ namespace DragDropDemo.Tests
             Assert.Single(Photos(app));
             app.Host.Key(app.Page.LayoutRoot, Key.Delete);
             Assert.Empty(Photos(app));
+            app.Host.Click(app.Page.Btnpattern14);
+            app.NoErrors();
         }
 
         [Fact]
@@ -159,6 +161,12 @@ namespace DragDropDemo.Tests
         [Fact]
         public void ACameraSnapshotBecomesAPhoto()
         {
+            Harness none = new Harness().Licensed();
+            none.Host.Click(none.Page.btnCamera);
+            Assert.Null(none.Window<CameraForm>());
+            Assert.Empty(Photos(none));
+            none.NoErrors();
+
             Harness app = new Harness(camera: Harness.Picture(640, 480, SKColors.Red)).Licensed();
             app.Host.Click(app.Page.btnCamera);
             CameraForm camera = app.Window<CameraForm>();

@@ -6,6 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using GalleryStandIn;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Hosting;
 using SkiaSharp;
 using Xunit;
 
@@ -80,10 +82,16 @@ namespace DragDropDemo.Tests
             Assert.True(string.IsNullOrEmpty(StoredLogin()));
 
             app.Host.Advance(TimeSpan.FromSeconds(10));
+            int shown = app.Host.Output.Count;
+            Harness.Offline(() => LogIn(app, "demo", "demo"));
+            Assert.StartsWith("MessageBox: ", app.Host.Output.Skip(shown).Single());
+            Assert.NotNull(app.Window<Login>());
+
             LogIn(app, "demo", "demo");
             Assert.Null(app.Window<Login>());
             Assert.StartsWith("Login Successful", app.Page.MessageBoxEx.Text);
             Assert.Equal("UserName:demo;Password:demo;", StoredLogin().TrimEnd());
+            Assert.Contains("POST /social-galleries/index.php/login2/", GalleryServer.Requests);
             app.NoErrors();
         }
 
@@ -126,6 +134,21 @@ namespace DragDropDemo.Tests
             app.Host.Click(upload.button1);
             Assert.Contains("Navigate: http://www.galleries.example/social-galleries/index.php/demo _blank", app.Host.Output);
             Assert.Null(app.Window<UploadImageWindow>());
+            Assert.Equal(3, GalleryServer.Requests.Count(r => r == "POST /social-galleries/index.php/login2/"));
+
+            int shown = app.Host.Output.Count;
+            Harness.Offline(() => app.Host.Click(app.Page.btnSave));
+            Assert.StartsWith("MessageBox: ", app.Host.Output.Skip(shown).Single());
+            Assert.Null(app.Window<FunctionSetWindow>());
+
+            app.Host.Click(app.Page.btnSave);
+            app.Host.AnswerFileDialog(Path.Combine(Path.GetTempPath(), "ddd-" + Guid.NewGuid().ToString("N") + ".jpg"));
+            shown = app.Host.Output.Count;
+            Harness.Offline(() => app.Host.Click(app.Window<FunctionSetWindow>().OKButton));
+            upload = app.Window<UploadImageWindow>();
+            Assert.StartsWith("MessageBox: ", app.Host.Output.Skip(shown).Last());
+            Assert.Equal("", upload.textBox1.Text);
+            Assert.False(upload.button1.IsEnabled);
             app.NoErrors();
         }
 
@@ -150,6 +173,14 @@ namespace DragDropDemo.Tests
             Assert.Equal(Visibility.Visible, app.Page.image2.Visibility);
             Assert.Equal("100%", app.Page.ProgressText.Text);
             Assert.Contains("GET /testing/background/bg04.png", GalleryServer.Requests);
+            app.NoErrors();
+
+            WebApplication six = GalleryServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--Galleries", Harness.Galleries, "--PageFolder", "strip" });
+            six.Start();
+            Harness.Through(six.Urls.First(), () => app = new Harness());
+            six.StopAsync().Wait();
+            thumbnails = Harness.Get<StackPanel>(app.Page, "_stackPanelImgListDisplay").Children.Cast<Image>().ToArray();
+            Assert.Equal(6, thumbnails.Count(t => t.Source != null));
             app.NoErrors();
         }
     }

@@ -65,7 +65,8 @@ namespace DragDropDemo.Tests
         public void AnErrorInAHandlerIsReportedToThePageAndTheAppGoesOn()
         {
             Harness app = new Harness().Licensed();
-            app.Host.Click(app.Page.btnCamera);
+            Deployment.Current.Dispatcher.BeginInvoke(() => throw new InvalidOperationException("A handler failed."));
+            app.Host.RunUntilIdle();
             Assert.Contains(app.Host.Output, l => l.StartsWith("Eval: throw new Error(\"Unhandled Error in Silverlight 2 Application ", StringComparison.Ordinal));
 
             app.Host.Click(app.Page.btnColor);
@@ -94,7 +95,7 @@ namespace DragDropDemo.Tests
             Assert.Equal(new[] { 768, 480 }, new[] { options.iWidth, options.iHeight });
             options.textBox3.Text = "2000";
             app.Host.Click(options.OKButton);
-            Assert.Equal(new[] { 2592, 1944 }, new[] { options.iWidth, options.iHeight });
+            Assert.Equal(new[] { 2592, 1620 }, new[] { options.iWidth, options.iHeight });
             Assert.True(options.DialogResult);
         }
     }
