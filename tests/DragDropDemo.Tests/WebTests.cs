@@ -175,10 +175,11 @@ namespace DragDropDemo.Tests
             Assert.Contains("GET /testing/background/bg04.png", GalleryServer.Requests);
             app.NoErrors();
 
-            WebApplication six = GalleryServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--Galleries", Harness.Galleries, "--PageFolder", "strip" });
-            six.Start();
-            Harness.Through(six.Urls.First(), () => app = new Harness());
-            six.StopAsync().Wait();
+            using (WebApplication six = GalleryServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--Galleries", Harness.Galleries, "--PageFolder", "strip" }))
+            {
+                six.Start();
+                Harness.Through(six.Urls.First(), () => app = new Harness());
+            }
             thumbnails = Harness.Get<StackPanel>(app.Page, "_stackPanelImgListDisplay").Children.Cast<Image>().ToArray();
             Assert.Equal(6, thumbnails.Count(t => t.Source != null));
             app.NoErrors();
