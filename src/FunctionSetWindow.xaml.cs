@@ -21,7 +21,7 @@ namespace DragDropDemo
         /// <summary>
         /// Width divided by height; replaced by the constructor argument.
         /// </summary>
-        double _iAspectRatio = 1.618;
+        double _dAspectRatio = 1.618;
 
         public string _strFinalName = "";
 
@@ -32,7 +32,7 @@ namespace DragDropDemo
             // The slider starts at 0, so this raises ValueChanged and fills the quality box.
             slider1.Value = 100;
 
-            _iAspectRatio = AspectRatio;
+            _dAspectRatio = AspectRatio;
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
@@ -44,7 +44,7 @@ namespace DragDropDemo
                 iWidth = 2592;
                 if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
                 {
-                    iHeight = (int)(iWidth / _iAspectRatio);
+                    iHeight = (int)(iWidth / _dAspectRatio);
                 }
             }
 
@@ -53,7 +53,7 @@ namespace DragDropDemo
                 iHeight = 1944;
                 if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
                 {
-                    iWidth = (int)(iHeight * _iAspectRatio);
+                    iWidth = (int)(iHeight * _dAspectRatio);
                 }
             }
             this.DialogResult = true;
@@ -118,7 +118,7 @@ namespace DragDropDemo
                 if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
                 {
                     // Truncates: width 1000 at 1.618 gives height 618.
-                    iHeight = (int)(iWidth / _iAspectRatio);
+                    iHeight = (int)(iWidth / _dAspectRatio);
 
                     textBox3.Text = iHeight.ToString();
                 }
@@ -128,7 +128,7 @@ namespace DragDropDemo
                 iWidth = 640;
                 if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
                 {
-                    iHeight = (int)(640 / _iAspectRatio);
+                    iHeight = (int)(640 / _dAspectRatio);
 
                     textBox3.Text = iHeight.ToString();
                 }
@@ -148,7 +148,7 @@ namespace DragDropDemo
                 if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
                 {
                     // Truncates: height 400 at 1.618 gives width 647.
-                    iWidth = (int)(iHeight * _iAspectRatio);
+                    iWidth = (int)(iHeight * _dAspectRatio);
 
                     textBox2.Text = iWidth.ToString();
                 }
@@ -159,7 +159,7 @@ namespace DragDropDemo
                 iHeight = 480;
                 if (checkBox3.IsChecked.GetValueOrDefault() && checkBox3.IsChecked != null)
                 {
-                    iWidth = (int)(480 * _iAspectRatio);
+                    iWidth = (int)(480 * _dAspectRatio);
 
                     textBox2.Text = iWidth.ToString();
                 }
@@ -178,14 +178,14 @@ namespace DragDropDemo
                     _bIsChangedHeightValue = true;
 
                     iWidth = Convert.ToInt32(textBox2.Text);
-                    iHeight = (int)(iWidth / _iAspectRatio);
+                    iHeight = (int)(iWidth / _dAspectRatio);
 
                     textBox3.Text = iHeight.ToString();
                 }
                 catch
                 {
                     iWidth = 640;
-                    iHeight = (int)(640 / _iAspectRatio);
+                    iHeight = (int)(640 / _dAspectRatio);
 
                     textBox3.Text = iHeight.ToString();
                     textBox2.Text = iWidth.ToString();
