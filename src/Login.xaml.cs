@@ -30,10 +30,7 @@ namespace DragDropDemo
         //fuctions to LogIn 
         public void Connect(string strUserName, string strUserPassword)
         {
-            string un = strUserName;
-
-            string pwd = strUserPassword;
-            string code = string.Format("username={0}&password={1}", Uri.EscapeDataString(un), Uri.EscapeDataString(pwd));
+            string strData = string.Format("username={0}&password={1}", Uri.EscapeDataString(strUserName), Uri.EscapeDataString(strUserPassword));
             string strUrl1 = "http://www.galleries.example/social-galleries/index.php/login2/";
             // Create the request and get the response asynchronously; the credentials go in the body, not the URL
             WebClient webClient = new WebClient();
@@ -42,7 +39,7 @@ namespace DragDropDemo
             webClient.UploadStringCompleted +=
                                 new UploadStringCompletedEventHandler(webClient_UploadStringCompleted);
 
-            webClient.UploadStringAsync(new Uri(strUrl1, UriKind.Absolute), "POST", code);
+            webClient.UploadStringAsync(new Uri(strUrl1, UriKind.Absolute), "POST", strData);
         }
         void webClient_UploadStringCompleted(object sender,
                                  UploadStringCompletedEventArgs e)

@@ -148,8 +148,7 @@ namespace DragDropDemo
         }
         private void FindWord(int iIndex)
         {
-            int iNumber = iIndex;
-            switch (iNumber)
+            switch (iIndex)
             {
 
                 case 1:
@@ -259,14 +258,13 @@ namespace DragDropDemo
             image.Source = retVal;
 
 
-            WriteableBitmap mSnapshootBmp = null;
-            mSnapshootBmp = new WriteableBitmap(Convert.ToInt32(dblWidth), Convert.ToInt32(dblHeight));
-            mSnapshootBmp.Render(image, null);
-            mSnapshootBmp.Invalidate();
+            WriteableBitmap mSnapshotBmp = new WriteableBitmap(Convert.ToInt32(dblWidth), Convert.ToInt32(dblHeight));
+            mSnapshotBmp.Render(image, null);
+            mSnapshotBmp.Invalidate();
 
 
             JpegEncoder encoder = new JpegEncoder();
-            string strImageBase64Data = encoder.EncodeToString(mSnapshootBmp);
+            string strImageBase64Data = encoder.EncodeToString(mSnapshotBmp);
 
             byte[] byteTemp = Convert.FromBase64String(strImageBase64Data);
             System.IO.Stream streamData = new MemoryStream(byteTemp);

@@ -30,11 +30,9 @@ namespace DragDropDemo.Resources
         {
             get
             {
-                bool flag = object.ReferenceEquals(resourceMan, null);
-                if (flag)
+                if (object.ReferenceEquals(resourceMan, null))
                 {
-                    ResourceManager resourceManager = new ResourceManager("DragDropDemo.Resources.Strings", typeof(Strings).Assembly);
-                    resourceMan = resourceManager;
+                    resourceMan = new ResourceManager("DragDropDemo.Resources.Strings", typeof(Strings).Assembly);
                 }
                 return resourceMan;
             }
