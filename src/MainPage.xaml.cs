@@ -1001,9 +1001,9 @@ namespace DragDropDemo
                     string.Format(info, strTemplate, _count++,
 					((PhotoBoard.ActualWidth - cx) / 2),
                     ((PhotoBoard.ActualHeight - cy) / 2),
-                    cx + 0,
-                    cy + 0,
-                    (cx + 0) / 2, (cy + 0) / 2, 
+                    cx + _border,
+                    cy + _border,
+                    (cx + _border) / 2, (cy + _border) / 2, 
                         cx, cy));
 
             ((border.Child as Image)).Stretch = Stretch.Fill;            
@@ -1040,7 +1040,7 @@ namespace DragDropDemo
             double lx, ly, la;
 			lx = _rand.NextDouble() * (PhotoBoard.ActualWidth - cx);
             ly = _rand.NextDouble() * (PhotoBoard.ActualHeight - cy);
-            la = 30 - _rand.NextDouble() * 30 * 2;
+            la = _angle - _rand.NextDouble() * _angle * 2;
 
             if (lx > (_iImageRectangleGridWidth - 250))
             {
@@ -2591,7 +2591,7 @@ namespace DragDropDemo
             //超时则中断下载
             if (_CurWebClient.IsBusy)
             {
-                if (_iDownloadtimer >= _angle)
+                if (_iDownloadtimer >= 30)
                 {
                     _iDownloadtimer = 0;
                     AnimationScale.Stop();
