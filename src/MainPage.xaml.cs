@@ -345,10 +345,6 @@ namespace DragDropDemo
 					}
 					wb2.Invalidate();	
 
-                    Image bitmap = new Image();
-                    bitmap.Width = _cx;
-                    bitmap.Height = _cy;
-
                     AddBorderItem(wb2, _cx, _cy);                                   
                 }
                 catch (Exception)
@@ -367,14 +363,14 @@ namespace DragDropDemo
             element.SetValue(Canvas.ZIndexProperty, _zindex++);
             _lastx = e.GetPosition(PhotoImage).X;
             _lasty = e.GetPosition(PhotoImage).Y;
-            ((FrameworkElement)sender).CaptureMouse();
-            this.element = (FrameworkElement)sender;            
+            element.CaptureMouse();
+            this.element = element;            
             pOriPosX = e.GetPosition(PhotoImage).X;
             pOriPosY = e.GetPosition(PhotoImage).Y;
-            ImageOriWidth = (double)((FrameworkElement)sender).GetValue(Border.WidthProperty);
-            ImageOriHeight = (double)((FrameworkElement)sender).GetValue(Border.HeightProperty);
-            ImageOriLeft = (double)((FrameworkElement)sender).GetValue(Canvas.LeftProperty);
-            ImageOriTop = (double)((FrameworkElement)sender).GetValue(Canvas.TopProperty);
+            ImageOriWidth = (double)element.GetValue(Border.WidthProperty);
+            ImageOriHeight = (double)element.GetValue(Border.HeightProperty);
+            ImageOriLeft = (double)element.GetValue(Canvas.LeftProperty);
+            ImageOriTop = (double)element.GetValue(Canvas.TopProperty);
             
             //获得wbitmap 集合对应的索引
             _ielementWBitmapList = -1;
@@ -412,10 +408,10 @@ namespace DragDropDemo
             FrameworkElement element = (FrameworkElement)sender;
             element.CaptureMouse();
 
-            iLeft = (double)((FrameworkElement)sender).GetValue(Canvas.LeftProperty);            
-            iTop = (double)((FrameworkElement)sender).GetValue(Canvas.TopProperty);
-            iRight = (double)((FrameworkElement)sender).GetValue(Border.WidthProperty)-20 +iLeft;
-            iBottom = (double)((FrameworkElement)sender).GetValue(Border.HeightProperty) -20 +iTop;
+            iLeft = (double)element.GetValue(Canvas.LeftProperty);            
+            iTop = (double)element.GetValue(Canvas.TopProperty);
+            iRight = (double)element.GetValue(Border.WidthProperty)-20 +iLeft;
+            iBottom = (double)element.GetValue(Border.HeightProperty) -20 +iTop;
             if (iLeft != 0 && iTop != 0 && iRight != 0 && iBottom != 0)
             {
                 pRectangleList.Clear();
@@ -846,7 +842,6 @@ namespace DragDropDemo
             }
             //加载配置文件
             IsolatedStorageFile file = IsolatedStorageFile.GetUserStoreForApplication();
-            var strIIndex2 = file.GetFileNames();
             IsolatedStorageFileStream isfs = new IsolatedStorageFileStream("Data.txt", FileMode.OpenOrCreate, file);
             StreamReader sr = new StreamReader(isfs);
             string strValue = sr.ReadToEnd();
@@ -995,10 +990,8 @@ namespace DragDropDemo
         void AddBorderItem(WriteableBitmap wb2,double cx,double cy)
         {
             CultureInfo info = CultureInfo.InvariantCulture;
-            string strTemplate = _template;
-            
             Border border = (Border)XamlReader.Load(
-                    string.Format(info, strTemplate, _count++,
+                    string.Format(info, _template, _count++,
 					((PhotoBoard.ActualWidth - cx) / 2),
                     ((PhotoBoard.ActualHeight - cy) / 2),
                     cx + _border,
@@ -1960,16 +1953,14 @@ namespace DragDropDemo
                     
                     if (strResult.Substring(strResult.Length - 1, 1) == "\n")
                     {
-                        string strTemp = "";
                         if (_strFileFolder=="")
                         {
                             _strFileFolder = strResult.Substring(0, strResult.Length-2);
                             strResult = "";
                         }
-                        if (strTemp.Length == 0 && strResult != "")
+                        if (strResult != "")
                         {
-                            strTemp = strResult;
-                            LoadThumbnailFormWebList.Add(strTemp);
+                            LoadThumbnailFormWebList.Add(strResult);
                             strResult = "";
                             continue;
                         }                        
@@ -2145,7 +2136,7 @@ namespace DragDropDemo
             textPage.Text = _iCurPage.ToString();
             if (textPage.Text.Length >= 2)
             {
-                textPage.Margin = new Thickness(82, -30, 0, 0); ;
+                textPage.Margin = new Thickness(82, -30, 0, 0);
             }
             else
             {
@@ -2185,7 +2176,7 @@ namespace DragDropDemo
             textPage.Text = _iCurPage.ToString();
             if (textPage.Text.Length >= 2)
             {
-                textPage.Margin = new Thickness(82, -30, 0, 0); ;
+                textPage.Margin = new Thickness(82, -30, 0, 0);
             }
             else
             {
@@ -2272,11 +2263,9 @@ namespace DragDropDemo
 
                     if (strResult.Substring(strResult.Length - 1, 1) == "\n")
                     {
-                        string strTemp = "";                        
-                        if (strTemp.Length == 0 && strResult != "")
+                        if (strResult != "")
                         {
-                            strTemp = strResult;
-                            LoadThumbnailFormWebList2.Add(strTemp);
+                            LoadThumbnailFormWebList2.Add(strResult);
                             AddbackgroundResource2(null, false);
                             strResult = "";
                             continue;
@@ -2413,10 +2402,10 @@ namespace DragDropDemo
         {
             FrameworkElement element = (FrameworkElement)sender;
             element.SetValue(Canvas.ZIndexProperty, _zindex++);
-            elementText = (FrameworkElement)sender;
+            elementText = element;
             _lastxText = e.GetPosition(null).X;
             _lastyText = e.GetPosition(null).Y;
-            ((FrameworkElement)sender).CaptureMouse();
+            element.CaptureMouse();
             _dragging = true;
         }
         double _lastxText;
