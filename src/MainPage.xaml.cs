@@ -154,9 +154,9 @@ namespace DragDropDemo
         TextBlock _downloadstateText = new TextBlock();
         DispatcherTimer timer = new DispatcherTimer();
         bool _bIsDownloadListThumbnail;
-        bool _bIsDoawnloadListOriginalSource;
+        bool _bIsDownloadListOriginalSource;
         BitmapImage bitmapimagebackground;
-        WriteableBitmap _wbitapDownLoad;
+        WriteableBitmap _wbitmapDownLoad;
         TextBlock textWait = new TextBlock();
         string _strWaitValue = "";
 
@@ -195,7 +195,7 @@ namespace DragDropDemo
 
             LayoutRoot.MouseLeftButtonDown += OnLayoutButtonDown;
 
-            _wbitapDownLoad = new WriteableBitmap(100, 100);
+            _wbitmapDownLoad = new WriteableBitmap(100, 100);
             TextBlock textBlock = new TextBlock();
             textBlock.FontSize = 20;
             textBlock.Foreground = new SolidColorBrush(Colors.White);            
@@ -210,8 +210,8 @@ namespace DragDropDemo
             TranslateTransform translateTransform = new TranslateTransform();
             translateTransform.Y = 30;
             translateTransform.X = 2;
-            _wbitapDownLoad.Render(textBlock, translateTransform);
-            _wbitapDownLoad.Invalidate();                            
+            _wbitmapDownLoad.Render(textBlock, translateTransform);
+            _wbitmapDownLoad.Invalidate();                            
 
             textWait.FontSize = 30;
             textWait.Foreground = new SolidColorBrush(Colors.White);
@@ -259,26 +259,26 @@ namespace DragDropDemo
             }
 
             //Thumbnail.txt 读完后逐个下载背景条缩略图，全部下载后显示前五个
-            if (_bIsDownloadText && !_bIsDownloadThumbnailFormWeb && !_bIsUseThumbnail)
+            if (_bIsDownloadText && !_bIsDownloadThumbnailFromWeb && !_bIsUseThumbnail)
             {
-                if (_iDownloadIndex < LoadThumbnailFormWebList.Count)
+                if (_iDownloadIndex < LoadThumbnailFromWebList.Count)
                 {
-                    _bIsDownloadThumbnailFormWeb = true;
+                    _bIsDownloadThumbnailFromWeb = true;
                     DownloadThumbnail(_iDownloadIndex++);
                 }
                 else
                 {
-                    Thumbnail1.Source = LoadThumbnailBitmapImageFormWebList[0].bitmapimage;
-                    Thumbnail2.Source = LoadThumbnailBitmapImageFormWebList[1].bitmapimage;
-                    Thumbnail3.Source = LoadThumbnailBitmapImageFormWebList[2].bitmapimage;
-                    Thumbnail4.Source = LoadThumbnailBitmapImageFormWebList[3].bitmapimage;
-                    Thumbnail5.Source = LoadThumbnailBitmapImageFormWebList[4].bitmapimage;
+                    Thumbnail1.Source = LoadThumbnailBitmapImageFromWebList[0].bitmapimage;
+                    Thumbnail2.Source = LoadThumbnailBitmapImageFromWebList[1].bitmapimage;
+                    Thumbnail3.Source = LoadThumbnailBitmapImageFromWebList[2].bitmapimage;
+                    Thumbnail4.Source = LoadThumbnailBitmapImageFromWebList[3].bitmapimage;
+                    Thumbnail5.Source = LoadThumbnailBitmapImageFromWebList[4].bitmapimage;
                     _bIsUseThumbnail = true;
                 }
             }
 
             //自动下载模式的话
-            if (LoadThumbnailFormWebList2.Count >= 4 && _bIsDownloadListThumbnail && _iCurPageImageCount != 0)
+            if (LoadThumbnailFromWebList2.Count >= 4 && _bIsDownloadListThumbnail && _iCurPageImageCount != 0)
             {
                 _bIsDownloadListThumbnail = false;
                 if (_iCurDownloadListIndex > _iCurPageImageCount-1)
@@ -527,7 +527,7 @@ namespace DragDropDemo
         {
             
         }
-        void ComputeNewWidthHieght(double NewWidth, double NewHeight)
+        void ComputeNewWidthHeight(double NewWidth, double NewHeight)
         {
             if (NewHeight > element.Height)
             {
@@ -564,10 +564,10 @@ namespace DragDropDemo
         }
         private void comboBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            SetStrect();
+            SetStretch();
         }
 
-        void SetStrect()
+        void SetStretch()
         {            
             if (comboBox1.SelectedIndex == 1)
                 image2.Stretch = Stretch.Fill;
@@ -583,17 +583,17 @@ namespace DragDropDemo
         //检查名字是否为非法字符
         bool IsCheckNumber(char char1)
         {
-            int useac = Convert.ToInt32(char1);
-            if (useac >= 48 && useac <= 57)
+            int iCharCode = Convert.ToInt32(char1);
+            if (iCharCode >= 48 && iCharCode <= 57)
             {
                 return true;
             }
             return false;
         }
-        bool IsCheckWork(char char1)
+        bool IsCheckLetter(char char1)
         {
-            int useac = Convert.ToInt32(char1);
-            if (useac >= 97 && useac <= 122)
+            int iCharCode = Convert.ToInt32(char1);
+            if (iCharCode >= 97 && iCharCode <= 122)
             {
                 return true;
             }
@@ -610,25 +610,25 @@ namespace DragDropDemo
             {
                 strValue=FinalName.ToLower();
             }
-            int _countdd= strValue.Length;
-            string stsret = "";
-            for (int i = 0; i < _countdd; i++)
+            int iLength= strValue.Length;
+            string strResult = "";
+            for (int i = 0; i < iLength; i++)
             {
                 char innerchar = Convert.ToChar(strValue.Substring(i, 1));
                 if (IsCheckNumber(innerchar))
                 {
-                    stsret += FinalName.Substring(i, 1);
+                    strResult += FinalName.Substring(i, 1);
                 }
-                else if (IsCheckWork(innerchar))
+                else if (IsCheckLetter(innerchar))
                 {
-                    stsret += FinalName.Substring(i, 1);
+                    strResult += FinalName.Substring(i, 1);
                 }
                 else
                 {
-                    stsret += "-";
+                    strResult += "-";
                 }
             }
-            return stsret;
+            return strResult;
         }
         void functionDialog_Closed(object sender, EventArgs args)
         {
@@ -1384,73 +1384,73 @@ namespace DragDropDemo
         void FindData(string strTextData)
         {
             int count = strTextData.Length;
-            string strVlaue = "";
+            string strValue = "";
             for (int i = 0; i < count; i++)
             {
-                strVlaue += strTextData.Substring(i, 1);
-                if (strVlaue == "RowWidth=")
+                strValue += strTextData.Substring(i, 1);
+                if (strValue == "RowWidth=")
                 {
-                    strVlaue = "";
+                    strValue = "";
                 }
-                if (strVlaue == "RowHeight=")
+                if (strValue == "RowHeight=")
                 {
-                    strVlaue = "";
+                    strValue = "";
                 }
-                if (strVlaue == "ColumnWidth=")
+                if (strValue == "ColumnWidth=")
                 {
-                    strVlaue = "";
+                    strValue = "";
                 }
-                if (strVlaue == "ColumnHeight=")
+                if (strValue == "ColumnHeight=")
                 {
-                    strVlaue = "";
+                    strValue = "";
                 }
-                if (strVlaue == "Right=")
+                if (strValue == "Right=")
                 {
-                    strVlaue = "";
+                    strValue = "";
                 }
-                if (strVlaue == "Bottom=")
+                if (strValue == "Bottom=")
                 {
-                    strVlaue = "";
+                    strValue = "";
                 }
-                if (strVlaue.Length > 0)
+                if (strValue.Length > 0)
                 {
 
-                    if (strVlaue.Substring(strVlaue.Length - 1, 1) == "\n")
+                    if (strValue.Substring(strValue.Length - 1, 1) == "\n")
                     {
                         if (_iRowFrameWidth == 0)
                         {
-                            _iRowFrameWidth = Convert.ToInt32(strVlaue.Substring(0, strVlaue.Length - 3));
-                            strVlaue = "";
+                            _iRowFrameWidth = Convert.ToInt32(strValue.Substring(0, strValue.Length - 3));
+                            strValue = "";
                             continue;
                         }
                         if (_iRowFrameHeight == 0)
                         {
-                            _iRowFrameHeight = Convert.ToInt32(strVlaue.Substring(0, strVlaue.Length - 3));
-                            strVlaue = "";
+                            _iRowFrameHeight = Convert.ToInt32(strValue.Substring(0, strValue.Length - 3));
+                            strValue = "";
                             continue;
                         }
                         if (_iColumnFrameWidth == 0)
                         {
-                            _iColumnFrameWidth = Convert.ToInt32(strVlaue.Substring(0, strVlaue.Length - 3));
-                            strVlaue = "";
+                            _iColumnFrameWidth = Convert.ToInt32(strValue.Substring(0, strValue.Length - 3));
+                            strValue = "";
                             continue;
                         }
                         if (_iColumnFrameHeight == 0)
                         {
-                            _iColumnFrameHeight = Convert.ToInt32(strVlaue.Substring(0, strVlaue.Length - 3));
-                            strVlaue = "";
+                            _iColumnFrameHeight = Convert.ToInt32(strValue.Substring(0, strValue.Length - 3));
+                            strValue = "";
                             continue;
                         }
                         if (_iFrameRight == 0)
                         {
-                            _iFrameRight = Convert.ToInt32(strVlaue.Substring(0, strVlaue.Length - 3));
-                            strVlaue = "";
+                            _iFrameRight = Convert.ToInt32(strValue.Substring(0, strValue.Length - 3));
+                            strValue = "";
                             continue;
                         }
                         if (_iFrameBottom == 0)
                         {
-                            _iFrameBottom = Convert.ToInt32(strVlaue.Substring(0, strVlaue.Length - 3));
-                            strVlaue = "";
+                            _iFrameBottom = Convert.ToInt32(strValue.Substring(0, strValue.Length - 3));
+                            strValue = "";
                             continue;
                         }
                     }
@@ -1599,21 +1599,21 @@ namespace DragDropDemo
             if (_bIsSpanFiveImage == false && _bIsFirstChangeBgImage == true)
             {
                 _iThumbnailIndex2 += 5;
-                if (_iThumbnailIndex2 > LoadThumbnailBitmapImageFormWebList.Count - 1)
+                if (_iThumbnailIndex2 > LoadThumbnailBitmapImageFromWebList.Count - 1)
                 {
-                    _iThumbnailIndex2 = _iThumbnailIndex2 - (LoadThumbnailBitmapImageFormWebList.Count - 1);
+                    _iThumbnailIndex2 = _iThumbnailIndex2 - (LoadThumbnailBitmapImageFromWebList.Count - 1);
                 }
             }
             else
             {
                 _iThumbnailIndex2++;
-                if (_iThumbnailIndex2 > LoadThumbnailBitmapImageFormWebList.Count - 1)
+                if (_iThumbnailIndex2 > LoadThumbnailBitmapImageFromWebList.Count - 1)
                 {
                     _iThumbnailIndex2 = 0;
                 }
             }            
             _iThumbnailIndex++;
-            if (_iThumbnailIndex > LoadThumbnailBitmapImageFormWebList.Count-1)
+            if (_iThumbnailIndex > LoadThumbnailBitmapImageFromWebList.Count-1)
             {
                 _iThumbnailIndex = 0;
             }
@@ -1637,7 +1637,7 @@ namespace DragDropDemo
                 _iThumbnailIndex2 -= 5;
                 if (_iThumbnailIndex2 < 0)
                 {
-                    _iThumbnailIndex2 =  LoadThumbnailBitmapImageFormWebList.Count+_iThumbnailIndex2;
+                    _iThumbnailIndex2 =  LoadThumbnailBitmapImageFromWebList.Count+_iThumbnailIndex2;
                 }
             }
             else
@@ -1645,14 +1645,14 @@ namespace DragDropDemo
                 _iThumbnailIndex2--;
                 if (_iThumbnailIndex2 < 0)
                 {
-                    _iThumbnailIndex2 = LoadThumbnailBitmapImageFormWebList.Count-1;
+                    _iThumbnailIndex2 = LoadThumbnailBitmapImageFromWebList.Count-1;
                 }
             }
             
             _iThumbnailIndex--;
             if (_iThumbnailIndex < 0)
             {
-                _iThumbnailIndex = LoadThumbnailBitmapImageFormWebList.Count - 1;
+                _iThumbnailIndex = LoadThumbnailBitmapImageFromWebList.Count - 1;
             }
 
             SetPrevThumbnail();
@@ -1686,56 +1686,56 @@ namespace DragDropDemo
         void SetNextThumbnail()
         {
             //设置ImageThumbnailGrid的缩略图
-            image3.Source = LoadThumbnailBitmapImageFormWebList[1].bitmapimage;            
+            image3.Source = LoadThumbnailBitmapImageFromWebList[1].bitmapimage;            
             Thumbnail1.Source = Thumbnail2.Source;
             Thumbnail2.Source = Thumbnail3.Source;
             Thumbnail3.Source = Thumbnail4.Source;
             Thumbnail4.Source = Thumbnail5.Source;
                         
-            if (LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex].bIsDownLoad)
+            if (LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex].bIsDownLoad)
             {
-                bitmapimagebackground = LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex2].bitmapimage;
+                bitmapimagebackground = LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex2].bitmapimage;
                 Thumbnail5.Source = bitmapimagebackground;
                 image2.Source = Thumbnail3.Source;
             }
             else
             {
                 _bIsDownLoad = true;
-                string strFilePath = "http://www.collage-host.example/testing/" + _strFileFolder + "/" + LoadThumbnailFormWebList[_iThumbnailIndex];
+                string strFilePath = "http://www.collage-host.example/testing/" + _strFileFolder + "/" + LoadThumbnailFromWebList[_iThumbnailIndex];
                 _bIsNextBgImage = true;
                 DownLoadResource(strFilePath);
-                bitmapimagebackground = LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex].bitmapimage;
+                bitmapimagebackground = LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex].bitmapimage;
                 _iDownLoadBitmapImageListIndex = _iThumbnailIndex;
 
-                Thumbnail5.Source = LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex2].bitmapimage;                
-                Thumbnail3Copy.Source = _wbitapDownLoad;
+                Thumbnail5.Source = LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex2].bitmapimage;                
+                Thumbnail3Copy.Source = _wbitmapDownLoad;
                 image2.Source = Thumbnail3.Source;
             }
         }
         void SetPrevThumbnail()
         {
-            image3.Source = LoadThumbnailBitmapImageFormWebList[1].bitmapimage;
+            image3.Source = LoadThumbnailBitmapImageFromWebList[1].bitmapimage;
             Thumbnail5.Source = Thumbnail4.Source; 
             Thumbnail4.Source = Thumbnail3.Source;
             Thumbnail3.Source = Thumbnail2.Source;
             Thumbnail2.Source = Thumbnail1.Source;
                                     
-            if (LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex].bIsDownLoad)
+            if (LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex].bIsDownLoad)
             {
-                bitmapimagebackground = LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex2].bitmapimage;
+                bitmapimagebackground = LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex2].bitmapimage;
                 Thumbnail1.Source = bitmapimagebackground;
                 image2.Source = Thumbnail3.Source;
             }
             else
             {
                 _bIsDownLoad = true;
-                string strFilePath = "http://www.collage-host.example/testing/" + _strFileFolder + "/" + LoadThumbnailFormWebList[_iThumbnailIndex];
+                string strFilePath = "http://www.collage-host.example/testing/" + _strFileFolder + "/" + LoadThumbnailFromWebList[_iThumbnailIndex];
                 _bIsNextBgImage = false;
                 DownLoadResource(strFilePath);
-                bitmapimagebackground = LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex].bitmapimage;
+                bitmapimagebackground = LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex].bitmapimage;
                 _iDownLoadBitmapImageListIndex = _iThumbnailIndex;
-                Thumbnail1.Source = LoadThumbnailBitmapImageFormWebList[_iThumbnailIndex2].bitmapimage;
-                Thumbnail3Copy.Source = _wbitapDownLoad;
+                Thumbnail1.Source = LoadThumbnailBitmapImageFromWebList[_iThumbnailIndex2].bitmapimage;
+                Thumbnail3Copy.Source = _wbitmapDownLoad;
                 image2.Source = Thumbnail3.Source;
             }
         }        
@@ -1750,8 +1750,8 @@ namespace DragDropDemo
             {
                 StreamResourceInfo imagestream = new StreamResourceInfo(e.Result, null);
                 bitmapimagebackground.SetSource(imagestream.Stream);
-                LoadThumbnailBitmapImageFormWebList[_iDownLoadBitmapImageListIndex].bitmapimage = bitmapimagebackground;
-                LoadThumbnailBitmapImageFormWebList[_iDownLoadBitmapImageListIndex].bIsDownLoad = true;                
+                LoadThumbnailBitmapImageFromWebList[_iDownLoadBitmapImageListIndex].bitmapimage = bitmapimagebackground;
+                LoadThumbnailBitmapImageFromWebList[_iDownLoadBitmapImageListIndex].bIsDownLoad = true;                
 
                 Thumbnail3.Source = bitmapimagebackground;
                 Thumbnail3Copy.Source = null;
@@ -1791,11 +1791,11 @@ namespace DragDropDemo
             webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(LoadThumbnailWeb_OpenReadCompleted);                      
             
             //如果列表总数为0，就自动下载缩略图名字的列表
-            if (LoadThumbnailFormWebList2.Count == 0)
+            if (LoadThumbnailFromWebList2.Count == 0)
             {
                 WebClient webClient2 = new WebClient();
                 webClient2.OpenReadAsync(new Uri("http://www.collage-host.example/testing/Thumbnail/Page.txt", UriKind.RelativeOrAbsolute));
-                webClient2.OpenReadCompleted += new OpenReadCompletedEventHandler(LoadListThumbnailFormWeb_OpenReadCompleted);                                
+                webClient2.OpenReadCompleted += new OpenReadCompletedEventHandler(LoadListThumbnailFromWeb_OpenReadCompleted);                                
             }            
 
             //判断是否为授权客户
@@ -1960,7 +1960,7 @@ namespace DragDropDemo
                         }
                         if (strResult != "")
                         {
-                            LoadThumbnailFormWebList.Add(strResult);
+                            LoadThumbnailFromWebList.Add(strResult);
                             strResult = "";
                             continue;
                         }                        
@@ -1969,24 +1969,24 @@ namespace DragDropDemo
             }
         }
 
-        List<string> LoadThumbnailFormWebList = new List<string>();//显示使用
-        List<string> LoadThumbnailFormWebList2 = new List<string>();//显示使用
+        List<string> LoadThumbnailFromWebList = new List<string>();//显示使用
+        List<string> LoadThumbnailFromWebList2 = new List<string>();//显示使用
         private class DownLoadBitmapImage
         {
             public BitmapImage bitmapimage;
             public bool bIsDownLoad;
         }
         List<DownLoadBitmapImage> DownLoadBitmapImageList = new List<DownLoadBitmapImage>();
-        List<DownLoadBitmapImage> LoadThumbnailBitmapImageFormWebList = new List<DownLoadBitmapImage>();
-        List<DownLoadBitmapImage> LoadThumbnailBitmapImageFormWebList2 = new List<DownLoadBitmapImage>();
+        List<DownLoadBitmapImage> LoadThumbnailBitmapImageFromWebList = new List<DownLoadBitmapImage>();
+        List<DownLoadBitmapImage> LoadThumbnailBitmapImageFromWebList2 = new List<DownLoadBitmapImage>();
         void DownloadThumbnail() 
         {
-            int iCount = LoadThumbnailFormWebList.Count;
+            int iCount = LoadThumbnailFromWebList.Count;
         }
         void DownloadThumbnail(int iIndex)
         {
             WebClient webClient = new WebClient();
-            webClient.OpenReadAsync(new Uri("http://www.collage-host.example/testing/Thumbnail/" + LoadThumbnailFormWebList[iIndex], UriKind.RelativeOrAbsolute));
+            webClient.OpenReadAsync(new Uri("http://www.collage-host.example/testing/Thumbnail/" + LoadThumbnailFromWebList[iIndex], UriKind.RelativeOrAbsolute));
             webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(loadThumbnail_OpenReadCompleted);
         }
         void loadThumbnail_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
@@ -1998,13 +1998,13 @@ namespace DragDropDemo
                 BitmapImage bitmapimage = new BitmapImage();
                 bitmapimage.SetSource(imagestream.Stream);                 
                 
-                //增加到LoadThumbnailBitmapImageFormWebList集合中，并且从方法中的参数做判断，类型为bool型
+                //增加到LoadThumbnailBitmapImageFromWebList集合中，并且从方法中的参数做判断，类型为bool型
                 AddbackgroundResource(bitmapimage, false);
                 //释放数据流
                 imagestream.Stream.Dispose();
                 imagestream.Stream.Close();
 
-                _bIsDownloadThumbnailFormWeb = false;
+                _bIsDownloadThumbnailFromWeb = false;
             }
         }
         void AddbackgroundResource(BitmapImage bitmapimage,bool bIsDownLoad)
@@ -2012,7 +2012,7 @@ namespace DragDropDemo
             DownLoadBitmapImage downLoadBitmapImage = new DownLoadBitmapImage();
             downLoadBitmapImage.bitmapimage = bitmapimage;
             downLoadBitmapImage.bIsDownLoad = bIsDownLoad;
-            LoadThumbnailBitmapImageFormWebList.Add(downLoadBitmapImage);
+            LoadThumbnailBitmapImageFromWebList.Add(downLoadBitmapImage);
         }
         private void listBox1_MouseEnter(object sender, MouseEventArgs e)
         {
@@ -2121,9 +2121,9 @@ namespace DragDropDemo
                 return; 
             }
             int _iCurPageImageCount2 = _iCurPage * 10;
-            if(_iCurPageImageCount2 > LoadThumbnailFormWebList2.Count)
+            if(_iCurPageImageCount2 > LoadThumbnailFromWebList2.Count)
             {
-                _iCurPageImageCount = LoadThumbnailFormWebList2.Count % 10;
+                _iCurPageImageCount = LoadThumbnailFromWebList2.Count % 10;
             }
             else
             {
@@ -2162,9 +2162,9 @@ namespace DragDropDemo
                 return;
             }
             int _iCurPageImageCount2 = _iCurPage * 10;
-            if (_iCurPageImageCount2 > LoadThumbnailFormWebList2.Count)
+            if (_iCurPageImageCount2 > LoadThumbnailFromWebList2.Count)
             {
-                _iCurPageImageCount = LoadThumbnailFormWebList2.Count % 10;
+                _iCurPageImageCount = LoadThumbnailFromWebList2.Count % 10;
             }
             else
             {
@@ -2192,7 +2192,7 @@ namespace DragDropDemo
         {
             if (args.ClickCount == 2)
             {
-                if (_bIsDoawnloadListOriginalSource)
+                if (_bIsDownloadListOriginalSource)
                 {
                     return;
                 }
@@ -2202,7 +2202,7 @@ namespace DragDropDemo
                     {
                         int index = (_iCurPage-1) * 10 + i;
 
-                        _bIsDoawnloadListOriginalSource = true;                        
+                        _bIsDownloadListOriginalSource = true;                        
                         image2.Source = ((Image)sender).Source;                        
                         _iDownloadtimer = 0;
                         timer.Start();                        
@@ -2215,7 +2215,7 @@ namespace DragDropDemo
                         AnimationDownload.Visibility = System.Windows.Visibility.Visible;
                         image2.Visibility = System.Windows.Visibility.Visible;
                         _bIsLoadAllImage = false;
-                        DownloadThumbnail3(index);
+                        DownloadBackgroundImage(index);
                         break;
                     }
                 }                                
@@ -2223,7 +2223,7 @@ namespace DragDropDemo
         }
 
         int _iTotalPage = 0;        
-        void LoadListThumbnailFormWeb_OpenReadCompleted(object sender, OpenReadCompletedEventArgs args)
+        void LoadListThumbnailFromWeb_OpenReadCompleted(object sender, OpenReadCompletedEventArgs args)
         {
             if (args.Error == null)
             {                 
@@ -2235,18 +2235,18 @@ namespace DragDropDemo
                 imagestream.Stream.Dispose();
                 imagestream.Stream.Close();
                 //总页数计算
-                _iTotalPage = LoadThumbnailFormWebList2.Count % 10;
+                _iTotalPage = LoadThumbnailFromWebList2.Count % 10;
                 if (_iTotalPage == 0)
                 {
-                    _iTotalPage = LoadThumbnailFormWebList2.Count / 10;
+                    _iTotalPage = LoadThumbnailFromWebList2.Count / 10;
                 }
                 else
                 {
-                    _iTotalPage = LoadThumbnailFormWebList2.Count / 10+1;
+                    _iTotalPage = LoadThumbnailFromWebList2.Count / 10+1;
                 }
-                if (LoadThumbnailFormWebList2.Count < 10)
+                if (LoadThumbnailFromWebList2.Count < 10)
                 {
-                    _iCurPageImageCount = LoadThumbnailFormWebList2.Count;
+                    _iCurPageImageCount = LoadThumbnailFromWebList2.Count;
                 }
                 _bIsDownloadListThumbnail = true;
             }
@@ -2265,7 +2265,7 @@ namespace DragDropDemo
                     {
                         if (strResult != "")
                         {
-                            LoadThumbnailFormWebList2.Add(strResult);
+                            LoadThumbnailFromWebList2.Add(strResult);
                             AddbackgroundResource2(null, false);
                             strResult = "";
                             continue;
@@ -2280,7 +2280,7 @@ namespace DragDropDemo
         {
             WebClient webClient = new WebClient();
             _iCurThumIndex = iIndex;
-            webClient.OpenReadAsync(new Uri("http://www.collage-host.example/testing/Thumbnail/" + LoadThumbnailFormWebList2[iIndex], UriKind.RelativeOrAbsolute));            
+            webClient.OpenReadAsync(new Uri("http://www.collage-host.example/testing/Thumbnail/" + LoadThumbnailFromWebList2[iIndex], UriKind.RelativeOrAbsolute));            
             webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(loadThumbnail_OpenReadCompleted2);
         }
         //Add_LoadThumbnail
@@ -2295,7 +2295,7 @@ namespace DragDropDemo
                 BitmapImage bitmapimage = new BitmapImage();
                 bitmapimage.SetSource(imagestream.Stream);                
                 
-                if (LoadThumbnailBitmapImageFormWebList2[_iCurThumIndex].bIsDownLoad)
+                if (LoadThumbnailBitmapImageFromWebList2[_iCurThumIndex].bIsDownLoad)
                 {
                     ((Image)_stackPanelImgListDisplay.Children[_istackPanelImgListIndex]).Opacity = 1;
                 }
@@ -2334,12 +2334,12 @@ namespace DragDropDemo
 
             downLoadBitmapImage.bitmapimage = bitmapimage;
             downLoadBitmapImage.bIsDownLoad = bIsDownLoad;
-            LoadThumbnailBitmapImageFormWebList2.Add(downLoadBitmapImage);
+            LoadThumbnailBitmapImageFromWebList2.Add(downLoadBitmapImage);
         }
 
         //动画锁定逻辑
         int _iWaitAnimationTime = 0;
-        bool _bIsDownloadThumbnailFormWeb=false;
+        bool _bIsDownloadThumbnailFromWeb=false;
         private void BtnText_Click(object sender, RoutedEventArgs e)
         {
             if (!_bIsUse)
@@ -2571,7 +2571,7 @@ namespace DragDropDemo
         int _iDownloadIndex = 0;        
         int _iDownloadThumbnailTimer = 0;        
         int _iCurDownloadThumbnailTotalIndex=0;
-        bool _bIdFirstDownloadthumbnail = true;
+        bool _bIsFirstDownloadthumbnail = true;
         
         #region 控制上层下下载时操作的锁定        
         bool _bIsWaitLoadThumbnail = true;
@@ -2586,7 +2586,7 @@ namespace DragDropDemo
                     AnimationScale.Stop();
                     AnimationDownload.Visibility = System.Windows.Visibility.Collapsed;
                     ((DispatcherTimer)sender).Stop();
-                    _bIsDoawnloadListOriginalSource = false;
+                    _bIsDownloadListOriginalSource = false;
                     _bIsLoadAllImage = true;
                     _CurWebClient.CancelAsync();
                 }
@@ -2594,7 +2594,7 @@ namespace DragDropDemo
             else
             {
                 ((DispatcherTimer)sender).Stop();
-                _bIsDoawnloadListOriginalSource = false;
+                _bIsDownloadListOriginalSource = false;
                 _bIsLoadAllImage = true;
                 _CurWebClient.CancelAsync();                                
             }
@@ -2603,20 +2603,20 @@ namespace DragDropDemo
         }
 
         WebClient _CurWebClient;
-        void DownloadThumbnail3(int iIndex)
+        void DownloadBackgroundImage(int iIndex)
         {            
             _iCurDownloadThumbnailTotalIndex = iIndex;
             WebClient webClient = new WebClient();
-            webClient.OpenReadAsync(new Uri("http://www.collage-host.example/testing/background/" + LoadThumbnailFormWebList2[iIndex], UriKind.RelativeOrAbsolute));                        
-            webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(loadThumbnail_OpenReadCompleted3);
-            webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(loadThumbnail_DownloadProgressChanged);
+            webClient.OpenReadAsync(new Uri("http://www.collage-host.example/testing/background/" + LoadThumbnailFromWebList2[iIndex], UriKind.RelativeOrAbsolute));                        
+            webClient.OpenReadCompleted += new OpenReadCompletedEventHandler(loadBackgroundImage_OpenReadCompleted);
+            webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(loadBackgroundImage_DownloadProgressChanged);
             _CurWebClient = webClient;
         }
-        void loadThumbnail_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs args)
+        void loadBackgroundImage_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs args)
         {
             ProgressText.Text = args.ProgressPercentage.ToString() + "%";
         }
-        void loadThumbnail_OpenReadCompleted3(object sender, OpenReadCompletedEventArgs e)
+        void loadBackgroundImage_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
             if (e.Error == null)
             {
@@ -2624,15 +2624,15 @@ namespace DragDropDemo
                 BitmapImage bitmapimage = new BitmapImage();
                 bitmapimage.SetSource(imagestream.Stream);
                 image2.Source = bitmapimage;
-                LoadThumbnailBitmapImageFormWebList2[_iCurDownloadThumbnailTotalIndex].bitmapimage = bitmapimage;
-                LoadThumbnailBitmapImageFormWebList2[_iCurDownloadThumbnailTotalIndex].bIsDownLoad = true;
+                LoadThumbnailBitmapImageFromWebList2[_iCurDownloadThumbnailTotalIndex].bitmapimage = bitmapimage;
+                LoadThumbnailBitmapImageFromWebList2[_iCurDownloadThumbnailTotalIndex].bIsDownLoad = true;
                 ((Image)_stackPanelImgListDisplay.Children[_iCurDownloadThumbnailTotalIndex % 10]).Opacity = 1;
 
                 imagestream.Stream.Dispose();
                 imagestream.Stream.Close();
 
                 _bIsLoadAllImage = true;
-                _bIsDoawnloadListOriginalSource = false;
+                _bIsDownloadListOriginalSource = false;
                 _iDownloadtimer = 0;
                 AnimationScale.Stop();
                 AnimationDownload.Visibility = System.Windows.Visibility.Collapsed;
